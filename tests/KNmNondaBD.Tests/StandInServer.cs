@@ -1,0 +1,60 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using KNmNondaBD;
+
+namespace KNmNondaBD.Tests
+{
+    /// <summary>Runs stubs/KNmNondaServer on a free loopback port for the tests.</summary>
+    public sealed class StandInServer : IDisposable
+    {
+        public const string User = "admin", Password = "secreto";
+        public readonly string Port;
+        Process process;
+
+        public StandInServer()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            Port = ((IPEndPoint)listener.LocalEndpoint).Port.ToString();
+            listener.Stop();
+            Start();
+        }
+
+        public void Start()
+        {
+            var exe = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "KNmNondaServer.exe");
+            process = Process.Start(new ProcessStartInfo("mono", "\"" + exe + "\" " + Port + " " + User + " " + Password)
+            { UseShellExecute = false, RedirectStandardOutput = true });
+            var listening = new ManualResetEventSlim();
+            process.OutputDataReceived += (s, e) => { if (e.Data != null && e.Data.StartsWith("Listening")) listening.Set(); };
+            process.BeginOutputReadLine();
+            if (!listening.Wait(TimeSpan.FromSeconds(30))) throw new TimeoutException("the stand-in server did not start");
+        }
+
+        public void Stop()
+        {
+            process.Kill();
+            process.WaitForExit();
+        }
+
+        /// <summary>A KNmNonda connected as the COM caller connects it, logged in when asked.</summary>
+        public KNmNonda Connect(bool login = true)
+        {
+            var knmNonda = new KNmNonda();
+            knmNonda.Set_Appserver("localhost", Port);
+            object dataOut;
+            string error;
+            if (login) Xunit.Assert.Equal(0, knmNonda.ProgramLogin(new object[] { User, Password }, out dataOut, out error));
+            return knmNonda;
+        }
+
+        public void Dispose()
+        {
+            if (!process.HasExited) Stop();
+        }
+    }
+}
