@@ -21,6 +21,8 @@ namespace KNmNondaServer
         static string Text(object value)
         {
             var array = value as object[];
+            if (value == null) return "null";
+            if (value is string) return "'" + value + "'";
             return array == null ? Convert.ToString(value) : "[" + string.Join(",", array.Select(Text)) + "]";
         }
 
@@ -66,7 +68,7 @@ namespace KNmNondaServer
 
         public object AS_DataRequest(string ProviderName, object[] Data)
         {
-            return Provider("AS_DataRequest", ProviderName, Data);
+            return Provider("AS_DataRequest", ProviderName, (object)Data);
         }
 
         public object AS_GetProviderNames()

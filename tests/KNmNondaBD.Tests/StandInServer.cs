@@ -8,12 +8,17 @@ using KNmNondaBD;
 
 namespace KNmNondaBD.Tests
 {
-    /// <summary>Runs stubs/KNmNondaServer on a free loopback port for the tests.</summary>
+    /// <summary>
+    /// Runs stubs/KNmNondaServer on a free loopback port for the tests. Mono's net.tcp listener can
+    /// miss a connection that arrives as it starts waiting for the next one, about 100 ms after it
+    /// opened or took the previous one, so connections to one server are spaced by Pause.
+    /// </summary>
     public sealed class StandInServer : IDisposable
     {
         public const string User = "admin", Password = "secreto";
         public readonly string Port;
         Process process;
+        static readonly TimeSpan Pause = TimeSpan.FromMilliseconds(300);
 
         public StandInServer()
         {
@@ -33,6 +38,7 @@ namespace KNmNondaBD.Tests
             process.OutputDataReceived += (s, e) => { if (e.Data != null && e.Data.StartsWith("Listening")) listening.Set(); };
             process.BeginOutputReadLine();
             if (!listening.Wait(TimeSpan.FromSeconds(30))) throw new TimeoutException("the stand-in server did not start");
+            Thread.Sleep(Pause);
         }
 
         public void Stop()
@@ -44,6 +50,7 @@ namespace KNmNondaBD.Tests
         /// <summary>A KNmNonda connected as the COM caller connects it, logged in when asked.</summary>
         public KNmNonda Connect(bool login = true)
         {
+            Thread.Sleep(Pause);
             var knmNonda = new KNmNonda();
             knmNonda.Set_Appserver("localhost", Port);
             object dataOut;
