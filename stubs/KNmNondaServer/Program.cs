@@ -20,9 +20,9 @@ namespace KNmNondaServer
 
         static string Text(object value)
         {
-            var array = value as object[];
             if (value == null) return "null";
             if (value is string) return "'" + value + "'";
+            var array = value as object[];
             return array == null ? Convert.ToString(value) : "[" + string.Join(",", array.Select(Text)) + "]";
         }
 

@@ -39,8 +39,9 @@ namespace KNmNondaBD.Tests
                 appServer.AS_Execute("Cargos", "UPDATE", ref parameters, ref ownerData);
                 Assert.Equal("param", parameters);
                 Assert.Equal("owner", ownerData);
-                Assert.Contains("Nomina", ((string)appServer.AS_GetProviderNames()).Split(','));
-                Assert.Contains("Cargos", ((string)appServer.AS_GetProviderNames()).Split(','));
+                var providerNames = ((string)appServer.AS_GetProviderNames()).Split(',');
+                Assert.Contains("Nomina", providerNames);
+                Assert.Contains("Cargos", providerNames);
             }
         }
 
