@@ -72,13 +72,14 @@ namespace KNmNondaBD
 
         /// <summary>
         /// The two values are kept so InicializaServer can rebuild an identical channel later; each
-        /// call replaces the current channel without closing the previous one.
+        /// call aborts the previous channel, often faulted, and replaces it.
         /// </summary>
         public void Set_Appserver(String valueA, String valueB)
         {
             g_valueA = valueA;
             g_valueB = valueB;
             var smartClient = new ServiceWrapper<ServiceReference.IKNmNondaWCF>(valueA, valueB);
+            if (com != null) ((IClientChannel)com).Abort();
             com = smartClient.Channel;
         }
 
@@ -89,7 +90,7 @@ namespace KNmNondaBD
             {
                 object result = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
                 // A null result becomes DBNull because the COM side expects a variant, and every
-                // path of this method keeps that mapping.
+                // path of this method that returns keeps that mapping.
                 if (result == null) { return System.DBNull.Value; } else { return result; }
             }
             catch (FaultException WCFEX)
@@ -107,9 +108,10 @@ namespace KNmNondaBD
             }
             catch (TimeoutException ex)
             {
+                // A timeout does not show whether the server applied the delta, so it is not sent
+                // again: the session is rebuilt for the next call and the caller is told.
                 InicializaServer();
-                object result = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                if (result == null) { return System.DBNull.Value; } else { return result; }
+                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + Message);
             }
             catch (Exception ex)
             {
@@ -559,14 +561,10 @@ namespace KNmNondaBD
             }
             catch (TimeoutException WCFCM)
             {
-                // A timeout is handled the same way as a dropped connection: log in again, then
-                // retry once.
+                // A timeout does not show whether the statement ran on the server, so it is not
+                // sent again: the session is rebuilt for the next call and the caller is told.
                 InicializaServer();
-                object[] awsParametros = (object[])pDataIN;
-                object[] awsParametrosSalida;
-                int iReturn = com.EjecutarSQL(awsParametros, out awsParametrosSalida, out pStError);
-                pDataOUT = awsParametrosSalida;
-                return iReturn;
+                throw new System.Runtime.InteropServices.COMException(WCFCM.GetType().FullName + "  " + Message);
             }
             catch (Exception ex)
             {

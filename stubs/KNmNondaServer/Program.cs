@@ -1,7 +1,8 @@
 // Plain stand-in for the application server, which can't be had here: it hosts the contract in
 // src/ServiceReference over the binding ServiceWrapper uses and answers each call from that call's
 // own input, with none of the real server's business logic.
-// Usage: mono KNmNondaServer.exe PORT USER PASSWORD
+// Usage: mono KNmNondaServer.exe PORT USER PASSWORD [DELAY_SECONDS]; with a delay it plays a slow
+// server, answering every call but the login that many seconds after it arrives.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -15,6 +16,7 @@ namespace KNmNondaServer
     public class KNmNondaService : IKNmNondaWCF
     {
         public static string User, Password;
+        public static int DelaySeconds;
         static readonly List<string> providers = new List<string>();
         bool loggedIn;
 
@@ -33,6 +35,7 @@ namespace KNmNondaServer
             Console.WriteLine(call);
             if (!loggedIn && operation != "ProgramLogin")
                 throw new FaultException(operation + " refused: this session has not logged in");
+            if (operation != "ProgramLogin") Thread.Sleep(TimeSpan.FromSeconds(DelaySeconds));
             return call;
         }
 
@@ -142,6 +145,7 @@ namespace KNmNondaServer
         {
             KNmNondaService.User = args[1];
             KNmNondaService.Password = args[2];
+            if (args.Length > 3) KNmNondaService.DelaySeconds = int.Parse(args[3]);
             var host = new ServiceHost(typeof(KNmNondaService), new Uri("net.tcp://localhost:" + args[0] + "/"));
             host.AddServiceEndpoint(typeof(IKNmNondaWCF), new NetTcpBinding(SecurityMode.None), "");
             host.Open();

@@ -1,5 +1,7 @@
 using System;
+using System.Reflection;
 using System.Runtime.InteropServices;
+using System.ServiceModel;
 using KNmNondaBD;
 using Xunit;
 
@@ -33,12 +35,33 @@ namespace KNmNondaBD.Tests
                 object ownerData = "", parameters = "x";
                 Assert.Equal("AS_GetRecords('Empleados', 1, 0, '', ['x'], '')",
                     knmNonda.AS_GetRecords("Empleados", 1, out recsOut, 0, null, ref parameters, ref ownerData));
-                server.Stop();
-                server.Start();
-                object dataOut;
-                string error;
-                Assert.Equal(1, knmNonda.EjecutarSQL(new object[] { "SELECT 1" }, out dataOut, out error));
             }
+        }
+
+        [Fact]
+        public void AStatementOrUpdateThatTimesOutIsNotSentAgainButTheSessionIsRebuilt()
+        {
+            using (var server = new StandInServer(delaySeconds: 2))
+            using (var knmNonda = server.Connect())
+            {
+                object dataOut, ownerData = "";
+                string error;
+                int errorCount;
+                TimeOutAfterOneSecond(knmNonda);
+                Assert.Contains(Inactivity, Assert.Throws<COMException>(() => knmNonda.EjecutarSQL(new object[] { "INSERT" }, out dataOut, out error)).Message);
+                TimeOutAfterOneSecond(knmNonda);
+                Assert.Contains(Inactivity, Assert.Throws<COMException>(() => knmNonda.AS_ApplyUpdates("Empleados", new byte[] { 1 }, -1, out errorCount, ref ownerData)).Message);
+                Assert.Equal(1, knmNonda.EjecutarSQL(new object[] { "SELECT 1" }, out dataOut, out error));
+                server.Stop();
+                Assert.Single(server.Output, line => line.StartsWith("EjecutarSQL(['INSERT'])"));
+                Assert.Single(server.Output, line => line.StartsWith("AS_ApplyUpdates("));
+            }
+        }
+
+        static void TimeOutAfterOneSecond(KNmNonda knmNonda)
+        {
+            var channel = typeof(KNmNonda).GetField("com", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(knmNonda);
+            ((IContextChannel)channel).OperationTimeout = TimeSpan.FromSeconds(1);
         }
 
         [Fact]

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Net;
@@ -17,11 +18,18 @@ namespace KNmNondaBD.Tests
     {
         public const string User = "admin", Password = "secreto";
         public readonly string Port;
+        /// <summary>The lines the stand-in printed, one per call it received; complete after Stop.</summary>
+        public readonly List<string> Output = new List<string>();
+        readonly int delaySeconds;
         Process process;
         static readonly TimeSpan Pause = TimeSpan.FromMilliseconds(300);
 
-        public StandInServer()
+        public StandInServer() : this(0) { }
+
+        /// <summary>A stand-in that answers every call but the login after delaySeconds.</summary>
+        internal StandInServer(int delaySeconds)
         {
+            this.delaySeconds = delaySeconds;
             var listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();
             Port = ((IPEndPoint)listener.LocalEndpoint).Port.ToString();
@@ -32,10 +40,15 @@ namespace KNmNondaBD.Tests
         public void Start()
         {
             var exe = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "KNmNondaServer.exe");
-            process = Process.Start(new ProcessStartInfo("mono", "\"" + exe + "\" " + Port + " " + User + " " + Password)
+            process = Process.Start(new ProcessStartInfo("mono", "\"" + exe + "\" " + Port + " " + User + " " + Password + " " + delaySeconds)
             { UseShellExecute = false, RedirectStandardOutput = true });
             var listening = new ManualResetEventSlim();
-            process.OutputDataReceived += (s, e) => { if (e.Data != null && e.Data.StartsWith("Listening")) listening.Set(); };
+            process.OutputDataReceived += (s, e) =>
+            {
+                if (e.Data == null) return;
+                lock (Output) Output.Add(e.Data);
+                if (e.Data.StartsWith("Listening")) listening.Set();
+            };
             process.BeginOutputReadLine();
             if (!listening.Wait(TimeSpan.FromSeconds(30))) throw new TimeoutException("the stand-in server did not start");
             Thread.Sleep(Pause);
