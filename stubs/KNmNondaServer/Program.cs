@@ -28,14 +28,17 @@ namespace KNmNondaServer
             return array == null ? Convert.ToString(value) : "[" + string.Join(",", array.Select(Text)) + "]";
         }
 
-        // Prints the call, refuses it in a session that has not logged in, and names it in the answer.
+        // Prints the call, refuses it in a session that has not logged in, waits DelaySeconds unless it is
+        // the login, and names it in the answer.
         string Call(string operation, params object[] args)
         {
             string call = operation + "(" + string.Join(", ", args.Select(Text)) + ")";
             Console.WriteLine(call);
-            if (!loggedIn && operation != "ProgramLogin")
-                throw new FaultException(operation + " refused: this session has not logged in");
-            if (operation != "ProgramLogin") Thread.Sleep(TimeSpan.FromSeconds(DelaySeconds));
+            if (operation != "ProgramLogin")
+            {
+                if (!loggedIn) throw new FaultException(operation + " refused: this session has not logged in");
+                Thread.Sleep(TimeSpan.FromSeconds(DelaySeconds));
+            }
             return call;
         }
 

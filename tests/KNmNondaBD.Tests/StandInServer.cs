@@ -18,7 +18,7 @@ namespace KNmNondaBD.Tests
     {
         public const string User = "admin", Password = "secreto";
         public readonly string Port;
-        /// <summary>The lines the stand-in printed, one per call it received; complete after Stop.</summary>
+        /// <summary>The lines the stand-in printed ("Listening", then one per call); complete after Stop.</summary>
         public readonly List<string> Output = new List<string>();
         readonly int delaySeconds;
         Process process;
