@@ -17,7 +17,7 @@ namespace KNmNondaBD
     public interface IKNmNonda
     {
 
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string host, string port);
         //Generico
         int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError);
         int Generic(object pDataIN, out object pDataOUT);
@@ -48,8 +48,8 @@ namespace KNmNondaBD
         private object g_data_in;
         private object g_data_out;
         private string g_Txterror;
-        private string g_valueA;
-        private string g_valueB;
+        private string g_host;
+        private string g_port;
         public KNmNonda() { }
 
         /// <summary>
@@ -60,7 +60,7 @@ namespace KNmNondaBD
         {
             // Rebuilds the channel from the last values given to Set_Appserver, so Set_Appserver
             // and ProgramLogin must have been called once before any reconnect can work.
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_host, g_port);
             // Only a return of 1 counts as a failed re-login; ProgramLogin returns 0 when the
             // login call itself hits a communication or timeout error, so InicializaServer does
             // not throw then and the caller's retry runs on the new channel.
@@ -74,11 +74,11 @@ namespace KNmNondaBD
         /// The two values are kept so InicializaServer can rebuild an identical channel later; each
         /// call aborts the previous channel, often faulted, and replaces it.
         /// </summary>
-        public void Set_Appserver(String valueA, String valueB)
+        public void Set_Appserver(String host, String port)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
-            var smartClient = new ServiceWrapper<ServiceReference.IKNmNondaWCF>(valueA, valueB);
+            g_host = host;
+            g_port = port;
+            var smartClient = new ServiceWrapper<ServiceReference.IKNmNondaWCF>(host, port);
             if (com != null) ((IClientChannel)com).Abort();
             com = smartClient.Channel;
         }
