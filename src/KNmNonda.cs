@@ -559,12 +559,12 @@ namespace KNmNondaBD
                 pDataOUT = awsParametrosSalida;
                 return iReturn;
             }
-            catch (TimeoutException WCFCM)
+            catch (TimeoutException ex)
             {
                 // A timeout does not show whether the statement ran on the server, so it is not
                 // sent again: the session is rebuilt for the next call and the caller is told.
                 InicializaServer();
-                throw new System.Runtime.InteropServices.COMException(WCFCM.GetType().FullName + "  " + Message);
+                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + "  " + Message);
             }
             catch (Exception ex)
             {
