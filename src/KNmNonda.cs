@@ -486,8 +486,7 @@ namespace KNmNondaBD
             try
             {
                 object[] awsParametros = (object[])pDataIN;
-                int respuesta = com.GenerarRMT(awsParametros);
-                return respuesta;
+                return com.GenerarRMT(awsParametros);
             }
             catch (FaultException WCFEX)
             {
@@ -588,7 +587,7 @@ namespace KNmNondaBD
                 }
                 else
                 {
-                    ((ICommunicationObject)(IClientChannel)com).Close();
+                    ((IClientChannel)com).Close();
                 }
             }
         }
